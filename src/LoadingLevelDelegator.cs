@@ -1,0 +1,10 @@
+public delegate void LoadingLevelDelegate();
+public delegate void PauseMenuDelegate();
+/// <summary>
+/// Numeric values are fixed at 0 and 1; code that stores or sends them as ints relies on this.
+/// </summary>
+public enum DiceColor
+{
+    Black = 0,
+    White = 1
+}
