@@ -4,7 +4,7 @@ public class Rolled
 {
     public int index;
     public int value;
-    public DiceColor color;
+    public DieColor color;
 }
 
 public class RolledComparer:IComparer<Rolled>

@@ -1,0 +1,6 @@
+public class CurrentPlayers {
+	public int points;
+	public int position;
+	public string userName;
+	public int AIidx;
+}
