@@ -194,7 +194,7 @@ public static class Scenes {
 		fan.disabledMaterial = new Material("disabled");
 		fan.thickMaterial = new Material("edge");
 		Menu3DStarter st = Add<Menu3DStarter>("Starter", null);
-		st.gameObject.AddComponent<BoxCollider>();
+		st.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 1f);
 		st.gameObject.AddComponent<MeshRenderer>().material = new Material("starter");
 		st.menu = fan;
 		Camera view = Add<Camera>("ViewportCamera", null);
