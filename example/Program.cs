@@ -216,11 +216,11 @@ public static class Host {
 		if(go.active) {
 			List<string> parts = new List<string>();
 			UILabel l = go.GetComponent<UILabel>();
-			if(l != null && l.text != "") {
+			if(l != null && l.enabled && l.text != "") {
 				parts.Add("\"" + l.text + "\"");
 			}
 			UISprite s = go.GetComponent<UISprite>();
-			if(s != null && s.color.a > 0f) {
+			if(s != null && s.enabled && s.color.a > 0f) {
 				parts.Add("sprite " + s.spriteName + (s.color == Color.white ? "" : " " + s.color));
 			}
 			UIInput input = go.GetComponent<UIInput>();
