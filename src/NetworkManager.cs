@@ -47,7 +47,7 @@ public class NetworkManager : MonoBehaviour{
 	/// disconnect raises no callbacks during shutdown.
 	/// </summary>
 	void OnApplicationQuit(){
-		if (!StaticUtils.IsLocalGame) {
+		if (smartFox != null) {
 			smartFox.RemoveAllEventListeners ();
 			smartFox.Disconnect ();
 		}
