@@ -328,6 +328,7 @@ public class DiceManager : MonoBehaviour {
 		}
 
 		this.rollCounter	= 0;
+		this.handTimer		= FLOAT_handTimer;
 
 		this.canRoll		= false;
 		this.wannaRoll		= true;
@@ -418,6 +419,8 @@ public class DiceManager : MonoBehaviour {
 
 	public void Cash() {
 		handBar.Play(false);
+		protect.enabled = true;
+		straightTween.Play(false);
 		int aR = UnityEngine.Random.Range(0,4);
 		switch (aR) {
 		case 0:
@@ -1041,6 +1044,7 @@ public class DiceManager : MonoBehaviour {
 				dieButton[r[i].index].Unlock();
 				dieButton[r[i].index].OnClick();
 			}
+			wUsedInStraight						= false;
 			message.Message(STR_InvalidStraight);
 			AudioController.Play(STR_Attention);
 		}
@@ -1141,6 +1145,7 @@ public class DiceManager : MonoBehaviour {
 				dieButton[current[wildPosition].index].OnClick();
 				dieButton[current[wildPosition].index].Lock();
 				grid.Reposition();
+				wildPosition = tssb.idx + tssb.setOf - 1;	// the wild now counts as the set's last die
 			}
 		}
 
