@@ -419,6 +419,7 @@ public class DiceManager : MonoBehaviour {
 
 	public void Cash() {
 		handBar.Play(false);
+		handTimer = FLOAT_handTimer;
 		protect.enabled = true;
 		straightTween.Play(false);
 		int aR = UnityEngine.Random.Range(0,4);

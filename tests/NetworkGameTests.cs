@@ -45,6 +45,8 @@ public class NetworkGameTests : SceneTest {
 		Assert.Equal(who == "ann", D.rollPanel.active);
 		Assert.Equal(who == "ann", StaticUtils.IsMyTurn);
 		Assert.Equal("extension next", Sent.Last());
+		Do("wait 31");
+		Assert.Equal(who == "ann" ? 1 : 0, Sent.Count(r => r == "extension add value=0"));
 	}
 
 	[Theory]
