@@ -98,7 +98,5 @@ namespace Sfs2X.Logging {
 
 namespace Sfs2X.Util {
 	public class ConfigData {
-		public string Host;
-		public int Port;
 	}
 }

@@ -225,7 +225,7 @@ namespace UnityEngine {
 			}
 		}
 
-		static void Report(Exception ex) { Console.WriteLine(Environment.GetEnvironmentVariable("ENGINE_TRACE") != null ? ex.ToString() : ex.GetType().Name + ": " + ex.Message); }
+		static void Report(Exception ex) { Console.WriteLine(ex.GetType().Name + ": " + ex.Message); }
 
 		internal static void StartRoutine(MonoBehaviour owner, IEnumerator it) {
 			var r = new Routine { owner = owner, it = it };
