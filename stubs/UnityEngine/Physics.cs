@@ -164,7 +164,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Impulse }
 
 	// No gravity and no collisions: the engine's physics step moves, turns, damps and puts bodies to sleep.
 	public class Rigidbody : Component {
@@ -174,10 +174,9 @@ namespace UnityEngine {
 		public Vector3 velocity { get { return v; } set { v = value; if (value != Vector3.zero) asleep = false; } }
 		public Vector3 angularVelocity { get { return w; } set { w = value; if (value != Vector3.zero) asleep = false; } }
 		public bool IsSleeping() { return asleep; }
-		static Vector3 Scale(Vector3 f, ForceMode m) { return m == ForceMode.Force || m == ForceMode.Acceleration ? f * Time.fixedDeltaTime : f; }
-		// Mass 1; a kinematic body ignores forces.
-		public void AddForce(Vector3 f, ForceMode mode) { if (!kin) { v += Scale(f, mode); asleep = false; } }
-		public void AddTorque(Vector3 t, ForceMode mode) { if (!kin) { w += Scale(t, mode); asleep = false; } }
+		// Impulses on mass 1; a kinematic body ignores them.
+		public void AddForce(Vector3 f, ForceMode mode) { if (!kin) { v += f; asleep = false; } }
+		public void AddTorque(Vector3 t, ForceMode mode) { if (!kin) { w += t; asleep = false; } }
 		internal void Step(float dt) {
 			if (kin || asleep || !gameObject.active) return;
 			transform.position += v * dt;
