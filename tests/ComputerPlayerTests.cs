@@ -40,10 +40,15 @@ public class ComputerPlayerTests : SceneTest {
 		}
 	}
 
-	// ann's turn, once the mood of the last computer hand has cleared.
+	// ann's turn, once the mood of the last computer hand has cleared. Each computer player on the way
+	// rolls a set and must roll again into FAIL, so that none of them wins a long turn by chance.
 	void AnnsTurn() {
 		for(int f = 0; Text("MessageMiddle") != "ann's turn!"; f++) {
-			Assert.True(f < 99999);
+			Assert.True(f < 5000);
+			if(dm.Rolling) {
+				Roll(4, 4, 4, 4, 3, 6, 7, 8);
+				Roll(3, 6, 7, 8);
+			}
 			Engine.Frame();
 		}
 		Engine.Run(3f);
