@@ -181,6 +181,7 @@ public static class Scenes {
 			d.allDice[i] = die;
 			d.dieButton[i] = Add<UIImageStateButton>("a", d.grid.gameObject);
 			d.dieButton[i].target = Add<UISprite>("Sprite", d.dieButton[i].gameObject);
+			d.dieButton[i].normalSprite = d.dieButton[i].pressedSprite = d.dieButton[i].target.spriteName = "dEmpty";
 		}
 	}
 

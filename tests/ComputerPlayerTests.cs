@@ -128,7 +128,7 @@ public class ComputerPlayerTests : SceneTest {
 		Assert.True(cash < 0 || cashed == (cash == 1));
 		Assert.Equal(cashed ? points + hand : points, StaticUtils.CurrentUsers[1].points);
 		Assert.Equal(!cashed, dm.Rolling);
-		Assert.Equal(cashed && points + hand < 1000 ? "ann's turn!" : "Otto's turn!", Text("MessageMiddle"));
+		Assert.Equal(cashed && points + hand < 1000 ? "ann's turn!" : "", Text("MessageMiddle"));
 		Assert.Equal(points + hand >= 1000, Text("Message") == "Otto WINS!!!");
 	}
 

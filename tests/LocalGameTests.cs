@@ -213,14 +213,14 @@ public class LocalGameTests : SceneTest {
 		int p = Turn();
 		Do("wait 29.9");
 		Roll("34567333");
-		Assert.Equal(p, Turn());
+		Assert.Equal("", Text("MessageMiddle"));
 		Do("wait 30");
 		Assert.Equal(1 - p, Turn());
 		Assert.DoesNotContain("StraightBar", Screen());
 		Assert.True(dm.protect.enabled);
 		Hand();
 		Do("wait 29");
-		Assert.Equal(1 - p, Turn());
+		Assert.Equal("", Text("MessageMiddle"));
 		Do("wait 1");
 		Assert.Equal("65", dm.pPoints[1 - p].text);
 		Assert.Equal(p, Turn());

@@ -31,10 +31,10 @@ public class NetworkGameTests : SceneTest {
 	}
 
 	[Theory]
-	[InlineData("ann", "It's your turn!")]
-	[InlineData("bob", "It's bob turn!")]
-	public void TurnUnlocksTheDiceAndShowsTheRollPanelToItsPlayerOnly(string who, string says) {
-		Do("online ann bob");
+	[InlineData("ann bob", "ann", "It's your turn!")]
+	[InlineData("7 8", "8", "It's 8 turn!")]
+	public void TurnUnlocksTheDiceAndShowsTheRollPanelToItsPlayerOnly(string players, string who, string says) {
+		Do("online " + players);
 		UIImageStateButton b = D.dieButton[0];
 		b.state = ButtonState.Pressed;
 		b.Lock();

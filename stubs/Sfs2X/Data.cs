@@ -20,7 +20,7 @@ namespace Sfs2X.Entities.Data {
 		ISFSObject GetSFSObject(string key);
 	}
 
-	// The numeric getters read any stored number (or numeric text), as the values typed at the host may be of any width.
+	// The numeric getters read any stored number (or numeric text), and GetUtfString any value as text, as the values typed at the host may be of any type or width.
 	public class SFSObject : ISFSObject {
 		private Dictionary<string, object> data = new Dictionary<string, object>();
 
@@ -33,7 +33,7 @@ namespace Sfs2X.Entities.Data {
 		public long GetLong(string key) { return Convert.ToInt64(data[key], CultureInfo.InvariantCulture); }
 		public double GetDouble(string key) { return Convert.ToDouble(data[key], CultureInfo.InvariantCulture); }
 		public bool GetBool(string key) { return Convert.ToBoolean(data[key], CultureInfo.InvariantCulture); }
-		public string GetUtfString(string key) { return (string)data[key]; }
+		public string GetUtfString(string key) { return Convert.ToString(data[key], CultureInfo.InvariantCulture); }
 		public ISFSObject GetSFSObject(string key) { return (ISFSObject)data[key]; }
 
 		public override string ToString() {

@@ -33,7 +33,6 @@ namespace UnityEngine {
 		internal bool keep;
 		bool act = true;
 		public Transform transform { get; }
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) {
 			this.name = name;
 			transform = new Transform();
@@ -79,7 +78,6 @@ namespace UnityEngine {
 			}
 			if (!got && opt == SendMessageOptions.RequireReceiver) Console.WriteLine("SendMessage " + method + " has no receiver on " + name);
 		}
-		public static GameObject Find(string name) { return Engine.objects.FirstOrDefault(g => g.act && g.name == name); }
 	}
 
 	public class Component : Object {

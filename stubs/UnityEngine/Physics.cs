@@ -10,7 +10,6 @@ namespace UnityEngine {
 		Vector2[] uvs;
 		Vector4[] tans;
 		readonly List<int[]> subs = new List<int[]> { new int[0] };
-		Vector3 min, max;
 		// Arrays are copied in and out, as in Unity.
 		static T[] C<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
 		public Vector3[] vertices { get { return C(verts); } set { verts = C(value); } }
@@ -29,15 +28,7 @@ namespace UnityEngine {
 			}
 		}
 		public void SetTriangles(int[] tris, int submesh) { subs[submesh] = C(tris); }
-		public void RecalculateBounds() {
-			Vector3[] v = C(verts);
-			if (v.Length == 0) { min = max = Vector3.zero; return; }
-			min = max = v[0];
-			foreach (Vector3 p in v) {
-				min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
-				max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
-			}
-		}
+		public void RecalculateBounds() { }
 		public void RecalculateNormals() {
 			Vector3[] v = C(verts), n = new Vector3[v.Length];
 			int[] t = triangles;
@@ -88,7 +79,6 @@ namespace UnityEngine {
 			Vector3 o = M.Point(inv, ray.origin), d = M.Dir(inv, ray.direction), lo = center - size * 0.5f, hi = center + size * 0.5f;
 			float[] O = { o.x, o.y, o.z }, D = { d.x, d.y, d.z }, L = { lo.x, lo.y, lo.z }, H = { hi.x, hi.y, hi.z };
 			float tin = float.NegativeInfinity, tout = float.PositiveInfinity;
-			int axis = 0;
 			for (int i = 0; i < 3; i++) {
 				if (Math.Abs(D[i]) < 1e-9f) {
 					if (O[i] < L[i] || O[i] > H[i]) return false;
@@ -96,16 +86,13 @@ namespace UnityEngine {
 				}
 				float a = (L[i] - O[i]) / D[i], b = (H[i] - O[i]) / D[i];
 				if (a > b) (a, b) = (b, a);
-				if (a > tin) { tin = a; axis = i; }
+				tin = Math.Max(tin, a);
 				tout = Math.Min(tout, b);
 				if (tin > tout) return false;
 			}
 			if (tin < 0) return false;
-			float[] n = new float[3];
-			n[axis] = D[axis] > 0 ? -1 : 1;
 			hit.distance = tin;
 			hit.point = ray.GetPoint(tin);
-			hit.normal = M.Dir(N.Matrix4x4.Transpose(inv), new Vector3(n[0], n[1], n[2])).normalized;
 			return true;
 		}
 	}
@@ -127,11 +114,9 @@ namespace UnityEngine {
 				Vector3 s = ray.origin - a, q = Vector3.Cross(s, e1);
 				float u = Vector3.Dot(s, p) / det, vv = Vector3.Dot(dir, q) / det, d = Vector3.Dot(e2, q) / det;
 				if (u < 0 || vv < 0 || u + vv > 1 || d < 0 || (got && d >= hit.distance)) continue;
-				Vector3 nrm = Vector3.Cross(e1, e2).normalized;
 				got = true;
 				hit.distance = d;
 				hit.point = ray.GetPoint(d);
-				hit.normal = Vector3.Dot(nrm, dir) > 0 ? -nrm : nrm;
 			}
 			return got;
 		}
