@@ -33,7 +33,7 @@ public static class Host {
 		try {
 			switch(w[0]) {
 			case "send":
-				Find(w[1]).SendMessage(w[2]);
+				Click(Find(w[1]), w[1], w[2]);
 				break;
 			case "type":
 				Find(w[1]).GetComponentInChildren<UIInput>().text = w.Length > 2 ? line.Substring(line.IndexOf(w[2], line.IndexOf(w[1]) + w[1].Length)) : "";
@@ -111,6 +111,30 @@ public static class Host {
 			throw new HostException("no active object " + name);
 		}
 		return go;
+	}
+
+	// Active and not under a panel slid away: what `show` prints and what a click can reach.
+	static bool OnScreen(GameObject go) {
+		for(Transform t = go.transform; t != null; t = t.parent) {
+			UITweener tween = t.GetComponent<UITweener>();
+			if(tween != null && !tween.shown) {
+				return false;
+			}
+		}
+		return go.active;
+	}
+
+	// As NGUI delivers a click: OBJECT, and the button named after the message if the scene has one, must be on
+	// screen, and a die button must not lie under DiceManager's protect collider.
+	static void Click(GameObject go, string name, string method) {
+		GameObject button = Engine.Roots.SelectMany(All).FirstOrDefault(o => o.name.Trim() == method);
+		if(!OnScreen(go) || button != null && !OnScreen(button)) {
+			throw new HostException("not on screen: " + (OnScreen(go) ? method : name));
+		}
+		if(go.transform.parent != null && go.transform.parent.GetComponent<UIGrid>() != null && DiceManager.Instance.protect.enabled) {
+			throw new HostException("covered: " + name);
+		}
+		go.SendMessage(method);
 	}
 
 	// What the login and lobby would leave: a connected client as ME in a room with the others.
@@ -209,11 +233,7 @@ public static class Host {
 	}
 
 	static void Show(GameObject go, string name) {
-		UITweener tween = go.GetComponent<UITweener>();
-		if(tween != null && !tween.shown) {
-			return;
-		}
-		if(go.active) {
+		if(OnScreen(go)) {
 			List<string> parts = new List<string>();
 			UILabel l = go.GetComponent<UILabel>();
 			if(l != null && l.enabled && l.text != "") {

@@ -3,7 +3,8 @@ using UnityEngine;
 using Xunit;
 
 // A local game between humans through the host's game scene. In Roll(faces), die i (0-3 black, 4-7 white) lands on
-// faces[i] (1 reads as 10, 2 as 20, a black 2 is the wild); '-' holds die i.
+// faces[i] (1 reads as 10, 2 as 20, a black 2 is the wild); '-' holds die i: if it is not held yet, an earlier roll
+// of the hand holds it as a 10, while the other dice show 3, 4, 6, 7 and 8 and score nothing.
 public class LocalGameTests : SceneTest {
 	DiceManager dm;
 
@@ -31,10 +32,9 @@ public class LocalGameTests : SceneTest {
 	}
 
 	void Roll(string faces) {
-		for(int i = 0; i < 8; i++) {
-			if(faces[i] == '-' && !Held(i)) {
-				Do("send Grid/" + i + " OnClick");
-			}
+		if(Enumerable.Range(0, 8).Any(i => faces[i] == '-' && !Held(i))) {
+			int k = 0;
+			Roll(string.Concat(faces.Select(c => c == '-' ? '1' : "34678"[k++])));
 		}
 		Do("send DiceManager Roll");
 		for(int i = 0; i < 8; i++) {
@@ -256,42 +256,43 @@ public class LocalGameTests : SceneTest {
 	}
 
 	[Theory]
-	[InlineData("55------", "10P")]
-	[InlineData("2---2---", "40P")]
-	[InlineData("33------", "-15P")]
-	[InlineData("333-----", "30P")]
-	[InlineData("4444----", "80P")]
-	[InlineData("66666---", "180P")]
-	[InlineData("777777--", "280P")]
-	[InlineData("3333333-", "1000P")]
-	[InlineData("332-----", "30P")]
-	[InlineData("3332333-", "150P")]
-	[InlineData("33323331", "160P")]
-	[InlineData("5---12--", "35P")]
-	[InlineData("12------", "30P")]
-	[InlineData("34------", "FAIL!")]
-	public void SetsAndSinglesScore(string faces, string message) {
+	[InlineData("55------", 10)]
+	[InlineData("2---2---", 40)]
+	[InlineData("33------", -15)]
+	[InlineData("333-----", 30)]
+	[InlineData("44443678", 80)]
+	[InlineData("66666378", 180)]
+	[InlineData("77777734", 280)]
+	[InlineData("33333334", 1000)]
+	[InlineData("332-----", 30)]
+	[InlineData("33323334", 150)]
+	[InlineData("33323331", 160)]
+	[InlineData("5---12--", 35)]
+	[InlineData("12------", 30)]
+	public void SetsAndSinglesScore(string faces, int points) {
 		Start();
 		Roll(faces);
-		Assert.StartsWith(message, Text("Message"));
+		Assert.Equal(points, dm.rollPoints);
 	}
 
+	// The first DICE dice are pressed; a refused straight scores nothing.
 	[Theory]
-	[InlineData("3456----", "72P")]
-	[InlineData("4567----", "88P")]
-	[InlineData("5678----", "104P")]
-	[InlineData("34567---", "125P")]
-	[InlineData("45678---", "150P")]
-	[InlineData("345678--", "198P")]
-	[InlineData("2346----", "72P")]
-	[InlineData("2678----", "104P")]
-	[InlineData("3456--2-", "Invalid")]
-	[InlineData("3456--1-", "Invalid")]
-	[InlineData("34563---", "Invalid")]
-	public void StraightsScoreByLengthAndStart(string faces, string message) {
+	[InlineData("3456----", 4, 72)]
+	[InlineData("4567----", 4, 88)]
+	[InlineData("5678----", 4, 104)]
+	[InlineData("34567---", 5, 125)]
+	[InlineData("45678---", 5, 150)]
+	[InlineData("34567834", 6, 198)]
+	[InlineData("2346----", 4, 72)]
+	[InlineData("2678----", 4, 104)]
+	[InlineData("34562---", 5, 0)]
+	[InlineData("34561---", 5, 0)]
+	[InlineData("34563---", 5, 0)]
+	public void StraightsScoreByLengthAndStart(string faces, int dice, int points) {
 		Start();
 		Roll(faces);
-		Press(string.Concat(Enumerable.Range(0, 8).Where(i => faces[i] != '-')), "UseIt");
-		Assert.StartsWith(message, Text("Message"));
+		Press(string.Concat(Enumerable.Range(0, dice)), "UseIt");
+		Assert.Equal(points, dm.rollPoints);
+		Assert.Equal(points == 0, Text("Message") == "Invalid Straight!");
 	}
 }

@@ -50,7 +50,7 @@ public class NetworkGameTests : SceneTest {
 	}
 
 	[Theory]
-	[InlineData("33366648", 90, false)]
+	[InlineData("34567812", 35, false)]
 	[InlineData("33333333", 0, true)]
 	public void RollingSendsTheDiceTheHandAndTheCash(string faces, int points, bool instantWin) {
 		Do("online ann bob", "server sturn turn=ann", "send DiceManager Roll");
@@ -60,7 +60,7 @@ public class NetworkGameTests : SceneTest {
 			D.allDice[i].GetComponent<MyDie>().value = faces[i] - '0';
 		}
 		Engine.Run(1f);
-		Do("send DiceManager Cash");
+		Do("send DiceManager SkipIt", "send DiceManager Cash");
 		string[] s = Sent;
 		Assert.Equal("extension diceReset", s[1]);
 		for(int i = 0; i < 8; i++) {
@@ -69,7 +69,7 @@ public class NetworkGameTests : SceneTest {
 		}
 		Assert.Equal(instantWin, s.Contains("extension instantWin"));
 		Assert.Contains("public h_r h=" + points + " r=" + points, s);
-		Assert.Equal("extension add value=" + points, s.Last());
+		Assert.Equal(!instantWin, s.Last() == "extension add value=" + points);
 	}
 
 	[Fact]

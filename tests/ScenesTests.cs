@@ -2,8 +2,7 @@ using UnityEngine;
 using Xunit;
 
 public class ScenesTests : SceneTest {
-	[Fact]
-	public void EachSceneLoadsAndRunsWithoutAnException() {
+	static void AnnAndBob() {
 		foreach(string name in new[] { "ann", "bob" }) {
 			CurrentPlayers p = new CurrentPlayers();
 			p.userName = name;
@@ -11,6 +10,11 @@ public class ScenesTests : SceneTest {
 			p.AIidx = -1;
 			StaticUtils.CurrentUsers.Add(p);
 		}
+	}
+
+	[Fact]
+	public void EachSceneLoadsAndRunsWithoutAnException() {
+		AnnAndBob();
 		foreach(string scene in new[] { "localStart", "AISelect", "game", "extras", "login" }) {
 			StaticUtils.IsLocalGame = true;
 			Load(scene);
@@ -28,5 +32,18 @@ public class ScenesTests : SceneTest {
 		Assert.Contains("unknown command: jump", output.ToString());
 		Assert.Contains("no active object Nobody", output.ToString());
 		Assert.Contains("HelpPage1/Text", Screen());
+	}
+
+	[Fact]
+	public void AClickOnASlidAwayBarOrACoveredDieIsRefused() {
+		AnnAndBob();
+		StaticUtils.IsLocalGame = true;
+		Load("game");
+		string turn = Text("MessageMiddle");
+		Do("send DiceManager Cash", "send Grid/0 OnClick");
+		Assert.Contains("not on screen: Cash", output.ToString());
+		Assert.Contains("covered: Grid/0", output.ToString());
+		Assert.Equal(turn, Text("MessageMiddle"));
+		Assert.Equal(ButtonState.NotPressed, DiceManager.Instance.dieButton[0].state);
 	}
 }
