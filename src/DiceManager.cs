@@ -740,11 +740,11 @@ public class DiceManager : MonoBehaviour {
 		if(isAI) {
 			yield return new WaitForSeconds(2.0f);
 
-			if(this.handsPoints < 20)	{
-				this.headInteraction[StaticUtils.CurrentUsers[this.currentTurn].position].SetAngry(_angry[UnityEngine.Random.Range(0, _angry.Length)]);
-			}
-			else if(this.handsPoints < 0) {
+			if(this.handsPoints < 0)	{
 				this.headInteraction[StaticUtils.CurrentUsers[this.currentTurn].position].SetSad(_sad[UnityEngine.Random.Range(0, _sad.Length)]);
+			}
+			else if(this.handsPoints < 20) {
+				this.headInteraction[StaticUtils.CurrentUsers[this.currentTurn].position].SetAngry(_angry[UnityEngine.Random.Range(0, _angry.Length)]);
 			}
 			else if(this.handsPoints > 100) {
 				this.headInteraction[StaticUtils.CurrentUsers[this.currentTurn].position].SetHappy(_happy[UnityEngine.Random.Range(0, _happy.Length)]);
@@ -1225,6 +1225,11 @@ public class DiceManager : MonoBehaviour {
 
 					if(!StaticUtils.IsLocalGame) {
 						NetworkManager.Instance.InstantWin();
+					}
+					else {
+						handsPoints					+= 1000;
+						Cash();
+						return;
 					}
 				}
 				if(wildPosition >= 0 && CheckWildInSet ( tmpScoringSets[i] ) ) {

@@ -839,10 +839,10 @@ public class Menu3D : MonoBehaviour {
 			}
 		}
 		if (starter != null) {
-			// While a menu is open the new starter is queued and true is returned, so the open
-			// menu closes first and _Close starts the queued one.
+			// While a menu is open the new starter is queued on it and true is returned, so the open
+			// menu closes first and its _Close starts the queued one.
 			if (isActive) {
-				nextStarter = starter;
+				activeMenu.nextStarter = starter;
 				return true;
 			} else {
 				starter.StartMenu();
@@ -876,7 +876,7 @@ public class Menu3D : MonoBehaviour {
 		}
 		if (starter != null) {
 			if (isActive) {
-				nextStarter = starter;
+				activeMenu.nextStarter = starter;
 				return true;
 			} else {
 				starter.StartMenu();

@@ -28,6 +28,7 @@ public class NetworkManager : MonoBehaviour{
 	[HideInInspector]
 	public Room room;
 	private bool running = false;
+	private bool leaving = false;
 
 	//GUI
 	public NGUIFading fading;
@@ -194,6 +195,9 @@ public class NetworkManager : MonoBehaviour{
 	}
 
 	public IEnumerator BackToLobby(){
+		if (leaving)
+			yield break;
+		leaving = true;
 		// The 3-second wait keeps the winner message on screen before the scene changes.
 		yield return new WaitForSeconds (3);
 		smartFox.Send(new Sfs2X.Requests.LeaveRoomRequest(room));

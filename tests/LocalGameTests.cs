@@ -195,14 +195,22 @@ public class LocalGameTests : SceneTest {
 		Assert.Equal(p, Turn());
 	}
 
-	[Fact]
-	public void ThousandPointsWinAndGoBackToTheStart() {
-		Start(2, 990);
+	// Eight of a kind wins at once.
+	[Theory]
+	[InlineData(990, "", "1055")]
+	[InlineData(0, "88888888", "1000")]
+	public void ThousandPointsWinAndGoBackToTheStart(int points, string eight, string total) {
+		Start(2, points);
 		int p = Turn();
-		Hand();
-		Do("send DiceManager Cash");
+		if(eight == "") {
+			Hand();
+			Do("send DiceManager Cash");
+		}
+		else {
+			Roll(eight);
+		}
 		Assert.Equal("p" + p + " WINS!!!", Text("Message"));
-		Assert.Equal("1055", dm.pPoints[p].text);
+		Assert.Equal(total, dm.pPoints[p].text);
 		Do("wait 4");
 		Assert.Equal("localStart", Application.loadedLevelName);
 	}

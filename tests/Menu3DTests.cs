@@ -104,6 +104,22 @@ public class Menu3DTests : SceneTest {
 	}
 
 	[Fact]
+	public void AClickOnAnotherMenusStarterClosesTheOpenMenuThenOpensTheOther() {
+		Open();
+		Menu3DFan other = new GameObject("Other").AddComponent<Menu3DFan>();
+		other.normalMaterial = fan.normalMaterial;
+		Menu3DStarter st = new GameObject("OtherStarter").AddComponent<Menu3DStarter>();
+		st.transform.position = new Vector3(5.5f, 0f, 0f);
+		st.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+		st.menu = other;
+		Do("wait 0.1", "mouse 700 300 0", "wait 0.5");
+		Assert.True(fan.closing);
+		Do("wait 2");
+		Assert.Same(other, Menu3D.activeMenu);
+		Assert.True(other.open);
+	}
+
+	[Fact]
 	public void ATapOnTheStarterOpensTheMenuAndATapOnASliceSelectsIt() {
 		Fan();
 		Do("tap 400 300 2", "wait 0.1");
