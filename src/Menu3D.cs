@@ -192,9 +192,9 @@ public class Menu3D : MonoBehaviour {
 		for (int i = 0;i < transform.GetChildCount ();i++) {
 			GameObject g = transform.GetChild (i).gameObject;
 			if (g.name == name) {
-				Menu3DItem itm = (Menu3DItem)g.GetComponent<Menu3DItem> ();
+				Menu3DItem itm = g.GetComponent<Menu3DItem> ();
 				if (itm == null) {
-					itm = (Menu3DItem)g.AddComponent<Menu3DItem> ();
+					itm = g.AddComponent<Menu3DItem> ();
 				}
 				return itm;
 			}
@@ -384,7 +384,7 @@ public class Menu3D : MonoBehaviour {
 		
 		for (long a = 0; a < vertexLength; a++)
 		{
-			Vector3 n = mesh.normals[(int)a];
+			Vector3 n = mesh.normals[a];
 			Vector3 t1 = tan1[a];
 			
 			// Gram-Schmidt step that removes the normal component so the tangent lies in the
@@ -738,7 +738,7 @@ public class Menu3D : MonoBehaviour {
 					animationProgress = 100;
 				}
 				_animationProgress = animationProgress;
-				progress = (float)animationProgress;
+				progress = animationProgress;
 			}
 			if (isAnimating) {
 				// animationSpeed is the seconds for a full 0-to-100 sweep; with animationSpeed 0.5
