@@ -962,7 +962,7 @@ public class DiceManager : MonoBehaviour {
 		
 		for(int i = 0; i < dieButton.Length; i++)
 		{
-			if(!dieButton[i].locked && dieButton[i].state == ButtonState.Pressed) {;
+			if(!dieButton[i].locked && dieButton[i].state == ButtonState.Pressed) {
 				dieButton[i].OnClick();
 			}
 		}
@@ -976,7 +976,7 @@ public class DiceManager : MonoBehaviour {
 		
 		for(int i = 0; i < dieButton.Length; i++)
 		{
-			if(!dieButton[i].locked && dieButton[i].state == ButtonState.Pressed) {;
+			if(!dieButton[i].locked && dieButton[i].state == ButtonState.Pressed) {
 				r.Add(current[dieButton[i].dieIndex]);
 			}
 		}
@@ -1326,8 +1326,7 @@ public class DiceManager : MonoBehaviour {
 	#region Networks methods
 
 	public NetworkTransformReceiver GetRecipient(string Id) {
-		NetworkTransformReceiver ntr	= this.rDice[Id];
-		return ntr;
+		return this.rDice[Id];
 	}
 	#endregion
 
@@ -1339,8 +1338,8 @@ public class DiceManager : MonoBehaviour {
 	}
 	
 	static Predicate<Rolled> ByValue(int val) {
-		return delegate(Rolled usr) {
-			return usr.value == val;
+		return delegate(Rolled rolled) {
+			return rolled.value == val;
 		};
 	}
 	#endregion
