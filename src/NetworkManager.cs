@@ -282,7 +282,7 @@ public class NetworkManager : MonoBehaviour{
 	private void HandleServerTime(ISFSObject dt){
 		Int64 serverTime = dt.GetLong ("t");
 		// The server timestamp arrives as a long and is widened to double for the clock.
-		TimeManager.Instance.Synchronize (Convert.ToDouble(serverTime));
+		TimeManager.Instance.Synchronize (serverTime);
 	}
 
 
