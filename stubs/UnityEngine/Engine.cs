@@ -244,7 +244,7 @@ namespace UnityEngine {
 			return true;
 		}
 
-		// Step 4 resumes what waits a frame or for seconds (from the next frame on); step 5 what waits for the end of the frame.
+		// After Update, resumes what waits a frame or for seconds (from the next frame on); after LateUpdate, what waits for the end of the frame.
 		static void Resume(bool endOfFrame) {
 			foreach (Routine r in routines.ToArray()) {
 				if (r.done) continue;
